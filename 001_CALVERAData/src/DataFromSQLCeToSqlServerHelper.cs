@@ -1,13 +1,11 @@
 using CALVERA.Data.BeadGroups;
 using CALVERA.Data.Beads;
-using CALVERA.Data.Experiments;
 using CALVERA.Data.Projects;
 using CALVERA.Data.Templates;
 using CALVERA.Data.Units;
 using CALVERA.Data.Users;
 using CALVERA.Model.BeadGroups;
 using CALVERA.Model.Beads;
-using CALVERA.Model.Experiments;
 using CALVERA.Model.Projects;
 using CALVERA.Model.Templates;
 using CALVERA.Model.Units;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
 using DALRAVIK.Log;
-using DALRAVIK.Utils;
 using CALVERA.Model.AuditLogs;
 using CALVERA.Repo.Repositories;
 using CALVERA.Repo.Domain;

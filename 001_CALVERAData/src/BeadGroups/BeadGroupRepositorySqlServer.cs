@@ -1,11 +1,8 @@
 using System.Xml;
 using CALVERA.Model.BeadGroups;
-using CALVERA.Model.Types.Beads;
 using CALVERA.Errors;
-using CALVERA.Model.Types;
 using CALVERA.Repo.Domain;
 using System.Linq;
-using DALRAVIK.Utils;
 using CALVERA.Model.Helpers;
 using CALVERA.Repo.Repositories;
 

@@ -121,6 +121,11 @@ namespace SqlStandIns
             command.CommandText = text;
             for (int i = 0; i < Parameters.Count; i++)
             {
+                // As with the real providers, a CLR null is not supplied at all (DBNull is NULL).
+                if (Parameters[i].Value == null)
+                {
+                    throw new SqliteException("The parameter '" + Parameters[i].Name + "' was not supplied.", 1);
+                }
                 command.Parameters.AddWithValue(positional > 0 ? "@p" + i : Parameters[i].Name, Parameters[i].Value);
             }
             return command;

@@ -65,6 +65,20 @@ namespace CALVERA.Data.Tests
         }
 
         [Fact]
+        public void ProjectWithNoNameIsLoggedAndNotStored()
+        {
+            User owner = SaveAdmin(null);
+            foreach (IProjectRepository repository in Repositories)
+            {
+                Project project = NewProject(owner);
+                project.Name = null;
+                repository.Persist(project);
+
+                Assert.Null(repository.GetById(project.UniqueId, true));
+            }
+        }
+
+        [Fact]
         public void Version10LayoutKeepsTheHeaderAsXml()
         {
             // Saving the owner reads the users into UserService's cache, which resolves them below.

@@ -83,10 +83,12 @@ namespace DevExpress.XtraTreeList
         private readonly TreeView view = new TreeView { Dock = DockStyle.Fill, HideSelection = false };
         private TreeListNode focusedNode;
         private bool loaded;
+        private bool clearing;
+        private bool focusingView;
 
         public TreeList()
         {
-            Nodes = new TreeListNodes(view.Nodes);
+            Nodes = new TreeListNodes(this, null, view.Nodes);
             Columns = new List<TreeListColumn>();
             LookAndFeel = new TreeListLookAndFeel();
             OptionsBehavior = new TreeListOptionsBehavior();
@@ -97,7 +99,12 @@ namespace DevExpress.XtraTreeList
             view.BeforeExpand += (sender, e) => BeforeExpand?.Invoke(this, new BeforeExpandEventArgs((TreeListNode)e.Node.Tag));
             view.AfterExpand += (sender, e) => AfterExpand?.Invoke(this, new NodeEventArgs((TreeListNode)e.Node.Tag));
             view.AfterCollapse += (sender, e) => AfterCollapse?.Invoke(this, new NodeEventArgs((TreeListNode)e.Node.Tag));
-            view.AfterSelect += (sender, e) => FocusedNode = (TreeListNode)e.Node.Tag;
+            // The hosted view's own selection moves while nodes are removed are not focus changes.
+            view.AfterSelect += (sender, e) =>
+            {
+                if (!clearing)
+                    FocusedNode = (TreeListNode)e.Node.Tag;
+            };
         }
 
         public event GetStateImageEventHandler GetStateImage;
@@ -161,6 +168,38 @@ namespace DevExpress.XtraTreeList
                 FocusedNode = node;
             }
             return node;
+        }
+
+        /// <summary>
+        /// Removes the nodes; when the focused node goes with them, the focus moves to their parent.
+        /// </summary>
+        internal void ClearNodes(TreeNodeCollection viewNodes, TreeListNode parent)
+        {
+            clearing = true;
+            viewNodes.Clear();
+            clearing = false;
+            if (focusedNode != null && focusedNode.ViewNode.TreeView != view)
+                FocusedNode = parent;
+        }
+
+        /// <summary>
+        /// The focus given to the control goes to its hosted view, which takes the keys.
+        /// </summary>
+        protected override void OnGotFocus(EventArgs e)
+        {
+            base.OnGotFocus(e);
+            focusingView = true;
+            view.Focus();
+            focusingView = false;
+        }
+
+        /// <summary>
+        /// Raised once as the focus comes in, not again as it moves on to the hosted view.
+        /// </summary>
+        protected override void OnEnter(EventArgs e)
+        {
+            if (!focusingView)
+                base.OnEnter(e);
         }
 
         /// <summary>

@@ -21,7 +21,7 @@ namespace DevExpress.XtraTreeList.Nodes
             this.values = values;
             ViewNode = new TreeNode { Tag = this };
             ViewNode.Text = GetDisplayText(treeList.Columns[0]);
-            Nodes = new TreeListNodes(ViewNode.Nodes);
+            Nodes = new TreeListNodes(treeList, this, ViewNode.Nodes);
         }
 
         public TreeListNodes Nodes { get; private set; }
@@ -70,10 +70,14 @@ namespace DevExpress.XtraTreeList.Nodes
 
     public class TreeListNodes : IEnumerable<TreeListNode>
     {
+        private readonly TreeList treeList;
+        private readonly TreeListNode parent;
         private readonly TreeNodeCollection viewNodes;
 
-        internal TreeListNodes(TreeNodeCollection viewNodes)
+        internal TreeListNodes(TreeList treeList, TreeListNode parent, TreeNodeCollection viewNodes)
         {
+            this.treeList = treeList;
+            this.parent = parent;
             this.viewNodes = viewNodes;
         }
 
@@ -89,7 +93,7 @@ namespace DevExpress.XtraTreeList.Nodes
 
         public void Clear()
         {
-            viewNodes.Clear();
+            treeList.ClearNodes(viewNodes, parent);
         }
 
         internal void Add(TreeListNode node)

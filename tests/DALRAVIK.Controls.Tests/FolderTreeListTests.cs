@@ -84,6 +84,14 @@ namespace DALRAVIK.Controls.Tests
 
             Assert.Equal(nested, tree.GetDirectoryFromFocusedTreeNode().FullName);
             Assert.Equal(nested, selections.Last().FullName);
+
+            // Reloading the drive's folders takes the focus from b to the drive, then on to c.
+            selections.Clear();
+            string beside = Path.Combine(folder, "a", "c");
+            tree.NavigateToDirectory(beside);
+
+            Assert.Equal(new[] { Path.GetPathRoot(folder), beside }, selections.Select(d => d.FullName));
+            Assert.Equal(beside, tree.GetDirectoryFromFocusedTreeNode().FullName);
         }
 
         [Fact]

@@ -36,8 +36,8 @@ namespace CALVERA.Data
         {
             foreach (T entity in ceRepo.List().ToList())
             {
-                ceRepo.GetById(entity.UniqueId, true);
-                sqlRepo.Persist(entity);
+                T fullEntity = ceRepo.GetById(entity.UniqueId, true);
+                sqlRepo.Persist(fullEntity);
             }
         }
         public static void CopyBeads()

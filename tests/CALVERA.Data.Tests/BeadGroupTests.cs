@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
@@ -69,6 +70,20 @@ namespace CALVERA.Data.Tests
             XElement exported = Assert.Single(XDocument.Load(listedFile).Root.Elements("BeadGroup"));
             Assert.Equal(new[] { "C-1", "C-2" }, exported.Descendants("Bead").Select(b => (string)b.Attribute("CatalogNumber")));
             Assert.Empty(XDocument.Load(copyFile).Root.Elements());
+        }
+
+        [Fact]
+        public void FailedExportsAndImportsReachTheCaller()
+        {
+            string name = NewName();
+            BeadGroupService.ImportBeads(WriteBeadFile(name));
+            string unwritable = Path.Combine(Folder, NewName(), "groups.xml");
+            Assert.Throws<DirectoryNotFoundException>(() => BeadGroupService.ExportBeadGroup(BeadGroupService.GetBeadGroupByName(name), unwritable));
+            Assert.Throws<DirectoryNotFoundException>(() => BeadGroupService.ExportAllBeadGroup(unwritable));
+
+            string fileName = Path.Combine(Folder, NewName() + ".xml");
+            File.WriteAllText(fileName, File.ReadAllText(WriteBeadFile(NewName())).Replace("'False'", "'No'"));
+            Assert.Throws<FormatException>(() => BeadGroupService.ImportBeads(fileName));
         }
     }
 }

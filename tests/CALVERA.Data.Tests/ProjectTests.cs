@@ -65,14 +65,14 @@ namespace CALVERA.Data.Tests
         }
 
         [Fact]
-        public void ProjectWithNoNameIsLoggedAndNotStored()
+        public void ProjectWithNoNameFailsAndIsNotStored()
         {
             User owner = SaveAdmin(null);
             foreach (IProjectRepository repository in Repositories)
             {
                 Project project = NewProject(owner);
                 project.Name = null;
-                repository.Persist(project);
+                Assert.ThrowsAny<Exception>(() => repository.Persist(project));
 
                 Assert.Null(repository.GetById(project.UniqueId, true));
             }

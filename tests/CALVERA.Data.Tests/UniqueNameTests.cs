@@ -25,6 +25,7 @@ namespace CALVERA.Data.Tests
             AssertRefused(ELocalizableError.UnitsAlreadyExists, () => UnitService.SaveUnit(new Unit { Name = name }));
             ExperimentTemplateService.SaveExperimentTemplate(new ExperimentTemplate { Name = name });
             AssertRefused(ELocalizableError.TemplateWithIdenticalNameAlreadyExists, () => ExperimentTemplateService.SaveExperimentTemplate(new ExperimentTemplate { Name = name }));
+            AssertRefused(ELocalizableError.TemplateWithIdenticalNameAlreadyExists, () => ExperimentTemplateService.SaveExperimentTemplate(new ExperimentTemplate { Name = name.ToUpper() }));
             BeadGroupService.SaveBeadGroup(BeadGroup.Create(name, ""));
             AssertRefused(ELocalizableError.NameExisted, () => BeadGroupService.SaveBeadGroup(BeadGroup.Create(name, "")));
         }

@@ -1,3 +1,5 @@
+using System.Data.SqlServerCe;
+using CALVERA.Config;
 using CALVERA.Data.Users;
 using CALVERA.Errors;
 using CALVERA.Model.Users;
@@ -28,7 +30,7 @@ namespace CALVERA.Data.Tests
         }
 
         [Fact]
-        public void TheLastAdminCannotBeSavedAsNonAdmin()
+        public void TheLastAdminCannotBeSavedAsNonAdminOrDeleted()
         {
             User admin = SaveAdmin(null);
             foreach (User other in UserService.ListAllUser())
@@ -45,6 +47,27 @@ namespace CALVERA.Data.Tests
             admin.IsAdmin = true;
             Assert.Equal(ELocalizableError.CannotSaveLastAdmin, error.Error);
             Assert.True(UserService.GetUserById(admin.UniqueId, true).IsAdmin);
+            error = Assert.Throws<LocalizableException>(() => UserService.DeleteUser(admin));
+            Assert.Equal(ELocalizableError.CannotSaveLastAdmin, error.Error);
+            Assert.NotNull(UserService.GetUserById(admin.UniqueId, true));
+        }
+
+        [Fact]
+        public void AFailedDeleteReachesTheCaller()
+        {
+            SaveAdmin(null);
+            User user = SaveAdmin(null);
+            string connectionString = CALVERAConfig.SqlCeConnectionString;
+            CALVERAConfig.SqlCeConnectionString = CreateDatabase(NewName() + ".sdf", "DROP TABLE Users;");
+            try
+            {
+                Assert.Throws<SqlCeException>(() => UserService.DeleteUser(user));
+            }
+            finally
+            {
+                CALVERAConfig.SqlCeConnectionString = connectionString;
+            }
+            Assert.Contains(user, UserService.ListAllUser());
         }
     }
 }

@@ -129,11 +129,9 @@ namespace CALVERA.Data.BeadGroups
                                     )
                                 )
                  );
-                // Save failures and null attribute values are swallowed by the empty catch, so the
-                // caller gets no indication the file was not written.
                 e.Save(fileName);
             }
-            catch { }
+            catch { throw; }
         }
 
         /// <param name="fileName"></param>
@@ -159,7 +157,7 @@ namespace CALVERA.Data.BeadGroups
                  );
                 e.Save(fileName);
             }
-            catch { }
+            catch { throw; }
         }
 
         /// <param name="fileName"></param>
@@ -169,7 +167,7 @@ namespace CALVERA.Data.BeadGroups
             {
                 XDocument doc = XDocument.Load(fileName);
                 // Each group element must carry Name and Description; a missing attribute throws
-                // and the catch ends the whole import, leaving groups already saved in place.
+                // to the caller and ends the whole import, leaving groups already saved in place.
                 var beadGroups = from bg in doc.Descendants("BeadGroups").Descendants("BeadGroup")
                                  select new
                                  {
@@ -207,7 +205,7 @@ namespace CALVERA.Data.BeadGroups
                     SaveBeadGroup(bg);
                 }
             }
-            catch { }
+            catch { throw; }
         }
 
         #endregion

@@ -151,7 +151,7 @@ namespace CALVERA.Data.Projects
                 catch (SqlException sqlEx)
                 {
                     LogFactory.MainLogger.LogError(sqlEx);
-                    return;
+                    throw;
                 }
                 finally
                 {
@@ -385,7 +385,7 @@ namespace CALVERA.Data.Projects
                     catch (SqlCeException sqlEx)
                     {
                         LogFactory.MainLogger.LogError(sqlEx);
-                        return;
+                        throw;
                     }
                     finally
                     {
@@ -473,7 +473,7 @@ namespace CALVERA.Data.Projects
                     catch (SqlCeException sqlEx)
                     {
                         LogFactory.MainLogger.LogError(sqlEx);
-                        return;
+                        throw;
                     }
                     finally
                     {
@@ -559,6 +559,7 @@ namespace CALVERA.Data.Projects
                             projects.Add(project);
 
                         }
+                        dr.Close();
                     }
                     catch (SqlCeException sqlEx)
                     {

@@ -35,7 +35,7 @@ namespace CALVERA.Data.Templates
         public static void SaveExperimentTemplate(ExperimentTemplate experimentTemplate)
         {
             if (_repository.List()
-                .SingleOrDefault(f => f.UniqueId != experimentTemplate.UniqueId && f.Name == experimentTemplate.Name) != null)
+                .SingleOrDefault(f => f.UniqueId != experimentTemplate.UniqueId && f.Name.ToUpper() == experimentTemplate.Name.ToUpper()) != null)
             {
                 throw new LocalizableException(ELocalizableError.TemplateWithIdenticalNameAlreadyExists);
             }

@@ -68,12 +68,18 @@ namespace CALVERA.Data.Users
 
         public static void DeleteUser(User user)
         {
+            if (_repository.List().Count(f => f.UniqueId != user.UniqueId && f.IsAdmin) == 0)
+            {
+                throw new LocalizableException(ELocalizableError.CannotSaveLastAdmin);
+            }
+
             try
             {
                 _repository.Delete(user);
             }
             catch
             {
+                throw;
             }
         }
 

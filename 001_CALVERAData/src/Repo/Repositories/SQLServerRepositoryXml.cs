@@ -69,6 +69,7 @@ namespace CALVERA.Repo.Repositories
                 catch (SqlException ex)
                 {
                     LogFactory.MainLogger.LogError(ex);
+                    throw;
                 }
                 finally
                 {
@@ -91,6 +92,7 @@ namespace CALVERA.Repo.Repositories
                 catch (SqlException ex)
                 {
                     LogFactory.MainLogger.LogError(ex);
+                    throw;
                 }
                 finally
                 {

@@ -605,7 +605,7 @@ namespace DALRAVIK.Controls
         private void FolderTreeList_GetStateImage(object sender, GetStateImageEventArgs e)
         {
             // The enum value is used directly as the index into StateImageList.
-            e.NodeImageIndex = Convert.ToInt32((int)GetFileExplorerTreeImage(e.Node.GetValue(TreeListMainColumn)));
+            e.NodeImageIndex = (int)GetFileExplorerTreeImage(e.Node.GetValue(TreeListMainColumn));
         }
 
         /// <summary>

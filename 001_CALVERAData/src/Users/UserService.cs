@@ -16,15 +16,13 @@ namespace CALVERA.Data.Users
 
         public static IList<User> ListAllUser()
         {
-            var list = _repository.List();
-            return list;
+            return _repository.List();
         }
 
 
         public static User GetUserById(string id, bool ignoreCache)
         {
-            var u = _repository.GetById(id, ignoreCache);
-            return u;
+            return _repository.GetById(id, ignoreCache);
         }
 
         public static User GetUserByLoginName(string loginName)
